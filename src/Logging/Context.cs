@@ -346,9 +346,9 @@ namespace qualelia.Logging
          public override void ClearProperties()
          {
             properties.Clear();
-            // Only the used part of the array is cleared, since any further entries are already
-            // null or were left by an earlier rebuild that is no longer read.
-            System.Array.Clear(propertyNames, 0, propertyCount);
+            // The whole array is cleared, since the count may exceed its length while the names
+            // were not read since they grew.
+            System.Array.Clear(propertyNames, 0, propertyNames.Length);
             propertyCount = 0;
             arePropertyNamesChanged = false;
          }

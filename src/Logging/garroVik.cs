@@ -317,8 +317,8 @@ namespace qualelia.Logging
 
 		#region Interface implementation callback
 		/// <summary>
-		/// Writes at the logger's default level, then forwards the same text to the callback as
-		/// Info; bOverwrite is not used here.
+		/// Writes at the logger's default level, then forwards the same text and bOverwrite to the
+		/// callback as Info.
 		/// </summary>
 		public void Log(IGarroVikCallback cb, bool bOverwrite, string msg)
 		{
@@ -327,7 +327,7 @@ namespace qualelia.Logging
 			{
 				try
 				{
-					cb.Report(qualelia.Logging.Level.Info, msg, false);
+					cb.Report(qualelia.Logging.Level.Info, msg, bOverwrite);
 				}
 				catch (Exception) { }
 			}
