@@ -16,7 +16,7 @@ namespace qualelia.Logging.Tests
       /// <summary>
       /// Run the action and return the lines it wrote to the trace listeners.
       /// </summary>
-      internal static string[] TraceLines(Action _action)
+      private static string[] TraceLines(Action _action)
       {
          StringWriter writer = new StringWriter();
          TextWriterTraceListener listener = new TextWriterTraceListener(writer);
