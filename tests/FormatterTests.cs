@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Text;
+using System.Threading;
 using qualelia.Logging;
 using qualelia.Logging.TypeFormatters;
 using Xunit;
@@ -39,6 +41,21 @@ namespace qualelia.Logging.Tests
          public override Type SupportedType
          {
             get { return typeof(int); }
+         }
+      }
+
+      private class AnyTypeFormatter : TypeFormatter
+      {
+         private readonly Type type;
+
+         public AnyTypeFormatter(Type _type)
+         {
+            type = _type;
+         }
+
+         public override Type SupportedType
+         {
+            get { return type; }
          }
       }
 
@@ -94,6 +111,39 @@ namespace qualelia.Logging.Tests
          Assert.Null(formatter.GetTypeFormatter(typeof(long)));
          Assert.Same(formatter, first.DataFormatter);
          Assert.Single(formatter.TypeFormatters);
+      }
+
+      [Fact]
+      public void LookupWhileAnotherThreadAddsFindsNoEmptySlot()
+      {
+         Type[] types = typeof(object).Assembly.GetTypes().Where(type => type.IsPublic).Take(100).ToArray();
+         DataFormatter formatter = new PlainDataFormatter();
+         Exception failure = null;
+         bool done = false;
+         Thread reader = new Thread(() =>
+         {
+            try
+            {
+               while (!Volatile.Read(ref done))
+                  Volatile.Read(ref formatter).GetTypeFormatter(typeof(Guid));
+            }
+            catch (Exception e)
+            {
+               failure = e;
+            }
+         });
+         reader.Start();
+         for (int round = 0; round < 2000 && failure == null; round++)
+         {
+            DataFormatter current = new PlainDataFormatter();
+            Volatile.Write(ref formatter, current);
+            foreach (Type type in types)
+               current.AddTypeFormatter(new AnyTypeFormatter(type));
+         }
+         Volatile.Write(ref done, true);
+         reader.Join();
+
+         Assert.Null(failure);
       }
    }
 }

@@ -483,7 +483,10 @@ namespace qualelia.Logging
                Array.Copy(typeFormatters, 0, typeFormattersTemp, 0, typeFormatterCount);
                typeFormatters = typeFormattersTemp;
             }
-            typeFormatters[typeFormatterCount++] = typeFormatter;
+            // The slot is filled before the count is raised, so a lookup without the lock never
+            // reads an empty slot.
+            typeFormatters[typeFormatterCount] = typeFormatter;
+            typeFormatterCount++;
          }
       }
 

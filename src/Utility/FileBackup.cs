@@ -118,12 +118,14 @@ namespace qualelia.Utility
                 }
                 string filePath = Path.Combine(backupPath, zipFile + ".zip");
                         // Zip up the log file
+                        bool zipCreated = false;
                         try
                         {
                             // If the zip already exists, Create mode throws and the catch below
                             // leaves the log file unzipped.
                             using (ZipArchive m_iLogFileZip = ZipFile.Open(filePath, ZipArchiveMode.Create, System.Text.Encoding.UTF8))
                             {
+                               zipCreated = true;
                                //don't store the full path in the archive
                                ZipFileExtensions.CreateEntryFromFile(m_iLogFileZip, Path.Combine(backupPath, unzipped + extension), zipFile + extension);
                             }
@@ -136,6 +138,9 @@ namespace qualelia.Utility
                         }
                         catch (Exception)
                         {
+                            // A zip this run created is removed again, so a later run can retry.
+                            if (zipCreated)
+                                File.Delete(filePath);
                         }
             }
             
