@@ -123,11 +123,11 @@ namespace qualelia.Utility
                         {
                             // If the zip already exists, Create mode throws and the catch below
                             // leaves the log file unzipped.
-                            using (ZipArchive m_iLogFileZip = ZipFile.Open(filePath, ZipArchiveMode.Create, System.Text.Encoding.UTF8))
+                            using (ZipArchive logFileZip = ZipFile.Open(filePath, ZipArchiveMode.Create, System.Text.Encoding.UTF8))
                             {
                                zipCreated = true;
                                //don't store the full path in the archive
-                               ZipFileExtensions.CreateEntryFromFile(m_iLogFileZip, Path.Combine(backupPath, unzipped + extension), zipFile + extension);
+                               logFileZip.CreateEntryFromFile(Path.Combine(backupPath, unzipped + extension), zipFile + extension);
                             }
                             // The zip takes the log's write time so that CleanupZips and age
                             // cleanup order it by the log's age, not by when it was zipped.
