@@ -609,14 +609,14 @@ namespace qualelia.Logging
 		   {
 			   // Thread-local storage gives each thread its own context, created on first access
 			   // and kept for the thread's lifetime.
-			   LocalDataStoreSlot _dataSlot = Thread.GetNamedDataSlot(GUID);
-			   Context _context = (Context) Thread.GetData(_dataSlot);
-			   if (_context == null)
+			   LocalDataStoreSlot dataSlot = Thread.GetNamedDataSlot(GUID);
+			   Context context = (Context) Thread.GetData(dataSlot);
+			   if (context == null)
 			   {
-				   _context = new MutableContext();
-				   Thread.SetData(_dataSlot, _context);
+				   context = new MutableContext();
+				   Thread.SetData(dataSlot, context);
 			   }
-			   return _context;
+			   return context;
 		   }
       }
 
