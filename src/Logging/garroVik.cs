@@ -281,8 +281,7 @@ namespace qualelia.Logging
 		{
 			if (logger != null && logger.IsOpen)
 			{
-				String s = String.Format(_message, obj1);
-				logger.Log(Level.Debug, s);
+				logger.Log(Level.Debug, String.Format(_message, obj1));
 			}
 		}
 
@@ -290,8 +289,7 @@ namespace qualelia.Logging
 		{
 			if (logger != null && logger.IsOpen)
 			{
-				String s = String.Format(_message, obj1, obj2);
-				logger.Log(Level.Debug, s);
+				logger.Log(Level.Debug, String.Format(_message, obj1, obj2));
 			}
 		}
 
@@ -299,8 +297,7 @@ namespace qualelia.Logging
 		{
 			if (logger != null && logger.IsOpen)
 			{
-				String s = String.Format(_message, obj1, obj2, obj3);
-				logger.Log(Level.Debug, s);
+				logger.Log(Level.Debug, String.Format(_message, obj1, obj2, obj3));
 			}
 		}
 		public static void DebugFormat(String _message, params object[] args)
@@ -309,8 +306,7 @@ namespace qualelia.Logging
 			{
 				// With no arguments the message is logged as is, so text holding literal braces
 				// does not make String.Format throw.
-				String s = args.Length != 0 ? String.Format(_message, args) : _message; //format can throw exception -> reason for this if
-				logger.Log(Level.Debug, s);
+				logger.Log(Level.Debug, args.Length != 0 ? String.Format(_message, args) : _message); //format can throw exception -> reason for this if
 			}
 		}
 		#endregion
