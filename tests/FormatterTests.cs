@@ -36,14 +36,6 @@ namespace qualelia.Logging.Tests
          }
       }
 
-      private class IntFormatter : TypeFormatter
-      {
-         public override Type SupportedType
-         {
-            get { return typeof(int); }
-         }
-      }
-
       private class AnyTypeFormatter : TypeFormatter
       {
          private readonly Type type;
@@ -103,10 +95,10 @@ namespace qualelia.Logging.Tests
       public void OneTypeFormatterPerType()
       {
          DataFormatter formatter = new PlainDataFormatter();
-         IntFormatter first = new IntFormatter();
+         AnyTypeFormatter first = new AnyTypeFormatter(typeof(int));
          formatter.AddTypeFormatter(first);
 
-         Assert.Throws<InvalidOperationException>(() => formatter.AddTypeFormatter(new IntFormatter()));
+         Assert.Throws<InvalidOperationException>(() => formatter.AddTypeFormatter(new AnyTypeFormatter(typeof(int))));
          Assert.Same(first, formatter.GetTypeFormatter(typeof(int)));
          Assert.Null(formatter.GetTypeFormatter(typeof(long)));
          Assert.Same(formatter, first.DataFormatter);
